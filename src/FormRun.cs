@@ -110,6 +110,8 @@ namespace PokerStarsBotClientv2.Forms
 					backgroundWorker.ProgressChanged += BackgroundWorkerOnProgressChanged;
 					backgroundWorker.RunWorkerCompleted += BackgroundWorkerCompleted;
 					backgroundWorker.RunWorkerAsync();
+					Properties.Settings.Default.HandhistoryDir = textBoxHH.Text;
+					Properties.Settings.Default.Save();
 					// Folder selection is locked while the loop runs, since every pass reads
 					// textBoxHH.Text.
 					btnSelect.Enabled = false;
@@ -323,6 +325,7 @@ namespace PokerStarsBotClientv2.Forms
 			// 
 			this.numericUpDownDelay.BackColor = Color.White;
 			this.numericUpDownDelay.BorderStyle = BorderStyle.FixedSingle;
+			this.numericUpDownDelay.Enabled = false;
 			this.numericUpDownDelay.Location = new Point(461, 297);
 			this.numericUpDownDelay.Maximum = new decimal(new int[] {
 			9999,
