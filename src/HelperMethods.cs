@@ -14,7 +14,7 @@ namespace PokerStarsBotClientv2
 {
 	public static class HelperMethods
 	{
-		private static string ConnectionString
+		internal static string ConnectionString
 		{
 			get { return ConfigurationManager.ConnectionStrings["HandHistoryDb"].ConnectionString; }
 		}

@@ -3,7 +3,6 @@
  * names; they need a display and the loaded schema. Settings are reset before each test.
  */
 using System;
-using System.Configuration;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
@@ -47,7 +46,7 @@ namespace PokerStarsBotClientv2.Tests
 
 		private static object Query(string sql, string value)
 		{
-			using (MySqlConnection connection = new MySqlConnection(ConfigurationManager.ConnectionStrings["HandHistoryDb"].ConnectionString))
+			using (MySqlConnection connection = new MySqlConnection(HelperMethods.ConnectionString))
 			{
 				connection.Open();
 				MySqlCommand command = new MySqlCommand(sql, connection);
