@@ -43,6 +43,11 @@ namespace PokerStarsBotClientv2.Forms
 		/// </summary>
 		private Dictionary<string, DateTime> dictionary = new Dictionary<string, DateTime>();
 
+		/// <summary>
+		/// The loop's latest worker, kept so that switching Run off cancels it.
+		/// </summary>
+		private BackgroundWorker worker;
+
 		private IContainer components = null;
 
 		private MySql.Data.MySqlClient.CustomInstaller customInstaller1;
@@ -98,9 +103,8 @@ namespace PokerStarsBotClientv2.Forms
 				}
 				else
 				{
-					// A new worker is created each time the toggle is switched on, and no
-					// reference is kept; the loop ends on its own once it sees toggleRun
-					// unchecked.
+					// A new worker is created each time the toggle is switched on; switching it
+					// off cancels the latest one, which ends after its current pass.
 					BackgroundWorker backgroundWorker = new BackgroundWorker
 					{
 						WorkerReportsProgress = true,
@@ -109,23 +113,36 @@ namespace PokerStarsBotClientv2.Forms
 					backgroundWorker.DoWork += BackgroundWorkerOnDoWork;
 					backgroundWorker.ProgressChanged += BackgroundWorkerOnProgressChanged;
 					backgroundWorker.RunWorkerCompleted += BackgroundWorkerCompleted;
-					backgroundWorker.RunWorkerAsync();
+					worker = backgroundWorker;
+					backgroundWorker.RunWorkerAsync(textBoxHH.Text);
 					Properties.Settings.Default.HandhistoryDir = textBoxHH.Text;
 					Properties.Settings.Default.Save();
-					// Folder selection is locked while the loop runs, since every pass reads
-					// textBoxHH.Text.
+					// Folder selection is locked while the loop runs, since every pass lists the
+					// folder it started with.
 					btnSelect.Enabled = false;
 				}
 			}
 			else
 			{
 				Console.WriteLine("Unchecked Run");
+				if (worker != null)
+				{
+					worker.CancelAsync();
+				}
 				btnSelect.Enabled = true;
 			}
 		}
 
+		/// <summary>
+		/// A pass that throws ends the loop; the error is printed and the toggle switched off.
+		/// </summary>
 		private void BackgroundWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
+			if (e.Error != null)
+			{
+				Console.WriteLine(e.Error.Message);
+				toggleRun.Checked = false;
+			}
 		}
 
 		private void BackgroundWorkerOnProgressChanged(object sender, ProgressChangedEventArgs e)
@@ -136,17 +153,22 @@ namespace PokerStarsBotClientv2.Forms
 		private void BackgroundWorkerOnDoWork(object sender, DoWorkEventArgs e)
 		{
 			BackgroundWorker backgroundWorker = (BackgroundWorker)sender;
-			// Stopping takes two steps: after a pass and its sleep, an unchecked toggle calls
-			// CancelAsync, and this condition then exits, so a stop takes effect only at the end
-			// of the current pass.
+			// Stopping takes effect only at the end of the current pass and its sleep: switching
+			// Run off calls CancelAsync, as does an unchecked toggle seen here, and this condition
+			// then exits.
 			while (!backgroundWorker.CancellationPending)
 			{
 				Console.WriteLine("\n");
 				Console.WriteLine("-------------------------------");
 				// The same dictionary and UploadList instances go in on every pass, so their
-				// contents carry over from one pass to the next.
-				HelperMethods.DirectoryListing(textBoxHH.Text, dictionary, UploadList);
-				HelperMethods.UploadFiles(UploadList);
+				// contents carry over from one pass to the next; the lock keeps a worker that is
+				// still ending from running its pass alongside a new one. The folder is the one
+				// the text box held when Run was switched on.
+				lock (UploadList)
+				{
+					HelperMethods.DirectoryListing((string)e.Argument, dictionary, UploadList);
+					HelperMethods.UploadFiles(UploadList);
+				}
 				System.Threading.Thread.Sleep(LoopIntervalMS);
 				if (toggleRun.Checked == false)
 				{

@@ -4,6 +4,7 @@
  */
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using MySql.Data.MySqlClient;
@@ -67,6 +68,20 @@ namespace PokerStarsBotClientv2.Tests
 				Thread.Sleep(200);
 			}
 			Assert.True(condition());
+		}
+
+		/// <summary>
+		/// Switches Run on for the folder and returns the toggle.
+		/// </summary>
+		private MyCheckBox StartRun(string directory)
+		{
+			MyCheckBox toggle_run = Find<MyCheckBox>(form, "toggleRun");
+			form.Controls["textBoxHH"].Text = directory;
+			// The worker posts its end to the context it starts under; xunit's never delivers it
+			// under Mono and then waits for it for ever, so the worker starts under none.
+			SynchronizationContext.SetSynchronizationContext(null);
+			toggle_run.Checked = true;
+			return toggle_run;
 		}
 
 		[Fact]
@@ -148,13 +163,7 @@ namespace PokerStarsBotClientv2.Tests
 			File.WriteAllText(Path.Combine(folder, b), "Hand #2");
 			Directory.CreateDirectory(Path.Combine(folder, "sub"));
 			File.WriteAllText(Path.Combine(folder, "sub", nested), "Hand #3");
-			MyCheckBox toggle_run = Find<MyCheckBox>(form, "toggleRun");
-			form.Controls["textBoxHH"].Text = folder;
-
-			// The worker posts its end to the context it starts under; xunit's never delivers it
-			// under Mono and then waits for it for ever, so this test starts it under none.
-			SynchronizationContext.SetSynchronizationContext(null);
-			toggle_run.Checked = true;
+			MyCheckBox toggle_run = StartRun(folder);
 			Assert.False(form.Controls["btnSelect"].Enabled);
 			Settings.Default.Reload();
 			Assert.Equal(folder, Settings.Default.HandhistoryDir);
@@ -175,6 +184,33 @@ namespace PokerStarsBotClientv2.Tests
 			File.WriteAllText(Path.Combine(folder, late), "Hand #4");
 			Thread.Sleep(2500);
 			Assert.Null(Uploaded(late));
+		}
+
+		[Fact]
+		public void RunLoop_OffAndOnDuringPass_LeavesOneLoop()
+		{
+			MyCheckBox toggle_run = StartRun(folder);
+			StringWriter output = new StringWriter();
+			TextWriter console = Console.Out;
+			Thread.Sleep(300);
+			Console.SetOut(output);
+			toggle_run.Checked = false;
+			toggle_run.Checked = true;
+			Thread.Sleep(3500);
+			toggle_run.Checked = false;
+			Console.SetOut(console);
+			// One loop starts a pass about once a second.
+			Assert.InRange(Regex.Matches(output.ToString(), "-{31}").Count, 1, 5);
+		}
+
+		[Fact]
+		public void RunLoop_FolderGone_SwitchesRunOff()
+		{
+			string run_folder = Directory.CreateDirectory(Path.Combine(folder, "run")).FullName;
+			MyCheckBox toggle_run = StartRun(run_folder);
+			Directory.Delete(run_folder);
+			WaitFor(() => !toggle_run.Checked);
+			Assert.True(form.Controls["btnSelect"].Enabled);
 		}
 
 		[Fact]
