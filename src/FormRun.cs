@@ -23,7 +23,7 @@ namespace PokerStarsBotClientv2.Forms
 
 		private Button btnSelect;
 
-		private Label label1;
+		private Label labelRun;
 
 		/// <summary>
 		/// Pause between passes of the upload loop, in milliseconds; 1000 gives one pass a second
@@ -237,7 +237,7 @@ namespace PokerStarsBotClientv2.Forms
 			this.labelSelectHH = new Label();
 			this.textBoxHH = new TextBox();
 			this.btnSelect = new Button();
-			this.label1 = new Label();
+			this.labelRun = new Label();
 			this.customInstaller1 = new MySql.Data.MySqlClient.CustomInstaller();
 			this.labelStreamDelay = new Label();
 			this.labelSeconds = new Label();
@@ -278,15 +278,15 @@ namespace PokerStarsBotClientv2.Forms
 			this.btnSelect.UseVisualStyleBackColor = false;
 			this.btnSelect.Click += new EventHandler(this.buttonSelect_Click);
 			// 
-			// label1
+			// labelRun
 			// 
-			this.label1.AutoSize = true;
-			this.label1.Font = new Font("Microsoft Sans Serif", 12F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
-			this.label1.Location = new Point(86, 159);
-			this.label1.Name = "label1";
-			this.label1.Size = new Size(39, 20);
-			this.label1.TabIndex = 3;
-			this.label1.Text = "Run";
+			this.labelRun.AutoSize = true;
+			this.labelRun.Font = new Font("Microsoft Sans Serif", 12F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+			this.labelRun.Location = new Point(86, 159);
+			this.labelRun.Name = "labelRun";
+			this.labelRun.Size = new Size(39, 20);
+			this.labelRun.TabIndex = 3;
+			this.labelRun.Text = "Run";
 			// 
 			// labelStreamDelay
 			// 
@@ -371,7 +371,7 @@ namespace PokerStarsBotClientv2.Forms
 			this.Controls.Add(this.toggleDelay);
 			this.Controls.Add(this.labelStreamDelay);
 			this.Controls.Add(this.toggleRun);
-			this.Controls.Add(this.label1);
+			this.Controls.Add(this.labelRun);
 			this.Controls.Add(this.btnSelect);
 			this.Controls.Add(this.textBoxHH);
 			this.Controls.Add(this.labelSelectHH);

@@ -88,7 +88,7 @@ namespace PokerStarsBotClientv2.Tests
 		public void Start_ShowsEveryControl()
 		{
 			form.Show();
-			foreach (string name in new[] { "labelSelectHH", "textBoxHH", "btnSelect", "label1", "toggleRun", "labelStreamDelay", "toggleDelay", "labelSeconds", "numericUpDownDelay" })
+			foreach (string name in new[] { "labelSelectHH", "textBoxHH", "btnSelect", "labelRun", "toggleRun", "labelStreamDelay", "toggleDelay", "labelSeconds", "numericUpDownDelay" })
 			{
 				Assert.True(form.Controls[name].Visible, name);
 			}
